@@ -3,7 +3,6 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System.Data;
 using System.Web.UI;
-using ModData;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.Security;

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace torvaBex
 {
-    public class clsDBExec
+    public partial class clsDBExec
     {
         static int constDeleteDay = 2;
         public static int constDeleteKtnHour = 10;

@@ -1,4 +1,3 @@
-using clsSevice;
 using Microsoft.VisualBasic;
 using System;
 using System.Data;
@@ -153,7 +152,8 @@ namespace torvaBex
 													var dtPointExpiredDate = new System.DateTime(2000, 1, 1);
 													// Rows are read from last to first, and rows with
 													// the same date are added into one group. A group is
-													// printed when the date changes, or at i == 0.
+													// printed when the date changes, and the last one
+													// after the loop.
 													for (int i = dt.Rows.Count - 1; i >= 0; i += -1)
 													{
 														var r = dt.Rows[i];
@@ -197,33 +197,30 @@ namespace torvaBex
 																// by -1 sums them as a positive count. For example,
 																// rows of -40 and -60 give 100.
 																dPTotalExpired = Decimal.Add(dPTotalExpired, Conversions.ToInteger(Operators.MultiplyObject(-1, r["cstpointPoint"])));
-																// The last group is printed only when row 0 itself
-																// is an expiring row. If row 0 does not qualify, the
-																// last group is never printed.
-																if (i == 0)
-																{
-																	s = "Point expiring on " + dtPointExpiredDate.ToString("dd/MM/yyyy");
-																	sz = e.Graphics.MeasureString(s, fontS);
-																	szFont = "fontS c1";
-																	if (DrawOut(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
-																	{
-																		return;
-																	}
-																	s = System.Convert.ToInt32(dPTotalExpired).ToString();
-																	sz = e.Graphics.MeasureString(s, fontS);
-																	szFont = "fontS c3";
-																	if (DrawRight(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
-																	{
-																		return;
-																	}
-																	nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
-																	if (DoPage(ref nPos, ref _bDraw, ref e))
-																	{
-																		return;
-																	}
-
-																}
 															}
+														}
+													}
+													// The last open group is printed once every row has been read, whatever row 0 is.
+													if (System.DateTime.Compare(dtPointExpiredDate, new System.DateTime(2000, 1, 1)) != 0)
+													{
+														s = "Point expiring on " + dtPointExpiredDate.ToString("dd/MM/yyyy");
+														sz = e.Graphics.MeasureString(s, fontS);
+														szFont = "fontS c1";
+														if (DrawOut(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
+														{
+															return;
+														}
+														s = System.Convert.ToInt32(dPTotalExpired).ToString();
+														sz = e.Graphics.MeasureString(s, fontS);
+														szFont = "fontS c3";
+														if (DrawRight(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
+														{
+															return;
+														}
+														nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+														if (DoPage(ref nPos, ref _bDraw, ref e))
+														{
+															return;
 														}
 													}
 												}

@@ -1,3 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
 namespace torvaBex
 {
 public partial class clsPrintPOS
@@ -2446,5 +2457,298 @@ select pymtypeName, trnpymIssuerName, SUM(trnpymAmt) as 'Amount', count(*) as 'Q
 
 			
         #endregion
+
+        bool _bDraw;
+        DataSet _dsPnt = new DataSet();
+        DataTable _dtCompInfo;
+        int _nCompAddrFontSize;
+        int _nCompNameFontSize;
+        // Layout position, counted on the first page's scale, where the next page resumes; 0
+        // while the first page prints.
+        int _nPrevTop;
+        int _nPrintHeight;
+        int _nPrintPageHeight;
+        int _nPrintPageWidth;
+        string _szFontRptName = mdRegistry.mdRegGetLocalMachineString("FontRptName", "Arial");
+        string _szMachantCode = mdRegistry.mdRegGetLocalMachineString("MachantCode", "");
+        string _szOrderNum = "";
+        string _szPrintTitle = "";
+        // One sign for each tax code of a document, in order of first appearance.
+        string[] _szSign = { "*", "#", "^", "@", "&", "~", "+", "%", "$", "!" };
+        // Mono's print surface draws text at 100/72 of the place and size given (points taken
+        // as hundredths of an inch), while it measures text and draws lines as asked; text is
+        // given scaled down there so that it lands where it was measured.
+        static readonly float _nTextScale = Type.GetType("Mono.Runtime") != null ? 0.72f : 1f;
+        readonly StringBuilder _sbHtmlStyle = new StringBuilder();
+        readonly StringBuilder _sbHtmlBody = new StringBuilder();
+
+        /// <summary>The HTML copy of the last printed document.</summary>
+        public string szHtml
+        {
+            get { return "<html><head><style>" + _sbHtmlStyle + "</style></head><body>\r\n" + _sbHtmlBody + "</body></html>\r\n"; }
+        }
+
+        /// <summary>Prints a receipt (bRcp) or an unfinalized bill of one transaction; szOther
+        /// holds StrNN=text items for the RptOther row. Returns the printer's name.</summary>
+        public string PrintRcp(int trnhdrid, bool bRcp, string szOrderNum, params string[] szOther)
+        {
+            string szSql = "----TCompany----\r\n SELECT * FROM TCompany \r\n"
+                + "----TPntInfo----\r\n SELECT * FROM TPntInfo WHERE piType=1 AND piPCName=@MachineName \r\n"
+                + "----VChrTrn----\r\n SELECT TOP 0 1 \r\n"
+                + "----VTrnPym----\r\n SELECT * FROM VTrnPym WHERE trnhdrid=@trnhdrid ORDER BY trnpymid \r\n"
+                + "----VTrnFull----\r\n SELECT * FROM VTrnFull WHERE trnhdrid=@trnhdrid ORDER BY trndtlIndex \r\n";
+            LoadData(szSql, new Dictionary<string, object> { { "@MachineName", Environment.MachineName }, { "@trnhdrid", trnhdrid } });
+            DataTable dtOther = _dsPnt.Tables.Add("RptOther");
+            for (int i = 1; i <= 12; i++)
+            {
+                dtOther.Columns.Add("Str" + i.ToString("00"), typeof(string)).DefaultValue = "";
+            }
+            DataRow rowOther = dtOther.Rows.Add();
+            foreach (string szItem in szOther)
+            {
+                rowOther[szItem.Substring(0, szItem.IndexOf('='))] = szItem.Substring(szItem.IndexOf('=') + 1);
+            }
+            _szOrderNum = szOrderNum;
+            return Print((sender, e) => PrintDoc_Rcp(e, bRcp));
+        }
+
+        /// <summary>Prints a customer's point history under szTitle.</summary>
+        public string PrintCustomerPointHistory(int cstid, string szTitle)
+        {
+            string szSql = "----TCompany----\r\n SELECT * FROM TCompany \r\n"
+                + "----TCst----\r\n SELECT * FROM TCst WHERE cstid=@cstid \r\n"
+                + "----TCstBalance----\r\n SELECT ISNULL(SUM(cstpointPoint),0) AS cstpointBalance FROM TCstPoint WHERE cstid=@cstid AND cstpointCreateDate<=GETDATE() \r\n"
+                + "----TCstPoint----\r\n SELECT *, GETDATE() AS dateNow FROM TCstPoint WHERE cstid=@cstid ORDER BY cstpointCreateDate DESC \r\n";
+            LoadData(szSql, new Dictionary<string, object> { { "@cstid", cstid } });
+            _szPrintTitle = szTitle;
+            return Print((sender, e) => PrintDoc_CustomerPointHistory(e));
+        }
+
+        /// <summary>Prints the payment detail of one cashier machine's shift (batch).</summary>
+        public string PrintPaymentDetail(int nBatch, string szMachineName)
+        {
+            string szMachine = mdDBUtil.mdSQLMkStr(szMachineName);
+            string[] szArg = new string[23];
+            szArg[0] = nBatch.ToString();
+            szArg[10] = nBatch.ToString();
+            szArg[1] = szMachine;
+            szArg[7] = szMachine;
+            szArg[2] = "NULL";
+            szArg[3] = "NULL";
+            szArg[11] = "0";
+            szArg[20] = "0";
+            szArg[19] = "trnhdrid>@trhhdridStart AND trnhdrid<=@trhhdridEnd AND MachineName=@CashierMachineName";
+            szArg[4] = "trnhdrType=" + (int)mdConst.enumTrnHdrLineType.HdrLineSales;
+            szArg[12] = "trnhdrType=" + (int)mdConst.enumTrnHdrLineType.HdrLineDpstRecv;
+            szArg[21] = "trnhdrType=" + (int)mdConst.enumTrnHdrLineType.HdrLineTopUp;
+            szArg[22] = "trnhdrType=" + (int)mdConst.enumTrnHdrLineType.HdrLineCoupon;
+            szArg[13] = "1=1";
+            LoadData(string.Format(szSQL_SalesItemTrans_6, szArg), null);
+            return Print(PrintPage_PaymentDetail);
+        }
+
+        private void PrintPage_PaymentDetail(object sender, PrintPageEventArgs e)
+        {
+            e.HasMorePages = false;
+            _bDraw = false;
+            using (Font fontS = DoFont("fontS", _szFontRptName, 8f, FontStyle.Regular))
+            using (Font fontM = DoFont("fontM", _szFontRptName, 10f, FontStyle.Bold))
+            using (Font fontL = DoFont("fontL", _szFontRptName, 13f, FontStyle.Bold))
+            {
+                int nTop = e.MarginBounds.Top;
+                if (!DoPage(ref nTop, ref _bDraw, ref e) && PrintDtl_PaymentDetail(e, ref nTop, fontS, fontM, fontL))
+                {
+                    _nPrevTop = 0;
+                }
+            }
+        }
+
+        // Runs the batch, names each result by the ----Name---- line above its statement, and
+        // takes the company row from TCompany.
+        private void LoadData(string szSql, Dictionary<string, object> dictParam)
+        {
+            _dsPnt = new DataSet();
+            mdSqlComm.mdSQLFillData(szSql, _dsPnt, true, dictParam);
+            MatchCollection names = Regex.Matches(szSql, @"^\s*-{4,}(\w+)-{4,}\s*$", RegexOptions.Multiline);
+            for (int i = 0; i < names.Count && i < _dsPnt.Tables.Count; i++)
+            {
+                _dsPnt.Tables[i].TableName = names[i].Groups[1].Value;
+            }
+            _dtCompInfo = _dsPnt.Tables["TCompany"];
+        }
+
+        private string Print(PrintPageEventHandler handler)
+        {
+            _sbHtmlStyle.Clear();
+            _sbHtmlBody.Clear();
+            _nPrevTop = 0;
+            using (PrintDocument pd = new PrintDocument())
+            {
+                pd.PrintPage += handler;
+                pd.Print();
+                return pd.PrinterSettings.PrinterName;
+            }
+        }
+
+        /// <summary>
+        /// Called after each advance of top. On a later page the part that earlier pages printed
+        /// is only measured until top reaches _nPrevTop; from there on it is drawn, moved onto
+        /// this page. When top passes the bottom margin, _nPrevTop records where the next page
+        /// resumes, more pages are asked for and true is returned.
+        /// </summary>
+        private bool DoPage(ref int top, ref bool bDraw, ref PrintPageEventArgs e)
+        {
+            if (!bDraw)
+            {
+                if (top < _nPrevTop)
+                {
+                    return false;
+                }
+                if (_nPrevTop > 0)
+                {
+                    top = top - _nPrevTop + e.MarginBounds.Top;
+                }
+                bDraw = true;
+            }
+            if (top <= e.MarginBounds.Bottom)
+            {
+                return false;
+            }
+            _nPrevTop = (_nPrevTop > 0 ? _nPrevTop : e.MarginBounds.Top) + top - e.MarginBounds.Top;
+            e.HasMorePages = true;
+            return true;
+        }
+
+        private bool DrawOut(string text, ref Font font, int left, ref int top, int right, Graphics g, PrintPageEventArgs e, ref string env, bool bHtml = true)
+        {
+            return DrawText(text, font, left, ref top, right, g, e, env, bHtml, 0);
+        }
+
+        private bool DrawRight(string text, ref Font font, int left, ref int top, int right, Graphics g, PrintPageEventArgs e, ref string env, bool bHtml = true)
+        {
+            return DrawText(text, font, left, ref top, right, g, e, env, bHtml, 1);
+        }
+
+        private bool DrawCentre(string text, ref Font font, int left, ref int top, int right, Graphics g, PrintPageEventArgs e, ref string env, bool bHtml = true)
+        {
+            return DrawText(text, font, left, ref top, right, g, e, env, bHtml, 2);
+        }
+
+        // nAlign: 0 left, 1 right, 2 centred. The text is wrapped within left..right unless env
+        // holds nobreak; top moves down a line for each line past the first.
+        private bool DrawText(string text, Font font, int left, ref int top, int right, Graphics g, PrintPageEventArgs e, string env, bool bHtml, int nAlign)
+        {
+            List<string> lines = new List<string>();
+            bool bBreak = Array.IndexOf(env.Split(' '), "nobreak") < 0;
+            foreach (string szLine in text.Replace("\r\n", "\n").Split('\n'))
+            {
+                string szCur = "";
+                foreach (string szWord in szLine.Split(' '))
+                {
+                    string szTry = szCur == "" ? szWord : szCur + " " + szWord;
+                    if (bBreak && szCur != "" && g.MeasureString(szTry, font).Width > right - left + 1)
+                    {
+                        lines.Add(szCur);
+                        szTry = szWord;
+                    }
+                    szCur = szTry;
+                }
+                lines.Add(bBreak ? szCur : szLine);
+            }
+            for (int i = 0; i < lines.Count; i++)
+            {
+                if (i > 0)
+                {
+                    top = (int)Math.Round(top + font.GetHeight(g));
+                    if (DoPage(ref top, ref _bDraw, ref e))
+                    {
+                        return true;
+                    }
+                }
+                if (_bDraw)
+                {
+                    if (i == 0 && bHtml)
+                    {
+                        _sbHtmlBody.Append("<div class=\"" + env + "\">" + WebUtility.HtmlEncode(text) + "</div>\r\n");
+                    }
+                    float nWidth = g.MeasureString(lines[i], font).Width;
+                    float x = nAlign == 0 ? left : nAlign == 1 ? right - nWidth : left + (right - left - nWidth) / 2f;
+                    using (Font fontDraw = new Font(font.FontFamily, font.Size * _nTextScale, font.Style))
+                    {
+                        g.DrawString(lines[i], fontDraw, Brushes.Black, x * _nTextScale, top * _nTextScale);
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>A rule across left..right (dashed, or solid with bSolid), one line of font
+        /// high.</summary>
+        private void DrawLine(ref Font font, int left, ref int top, int right, Graphics g, bool bSolid)
+        {
+            float nHeight = font.GetHeight(g);
+            if (_bDraw)
+            {
+                using (Pen pen = new Pen(Color.Black))
+                {
+                    if (!bSolid)
+                    {
+                        pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
+                    }
+                    g.DrawLine(pen, left, top + nHeight / 2, right, top + nHeight / 2);
+                }
+                _sbHtmlBody.Append(bSolid ? "<hr class=\"solid\"/>\r\n" : "<hr class=\"dashed\"/>\r\n");
+            }
+            top = (int)Math.Round(top + nHeight);
+        }
+
+        private void DrawBreak(ref string env)
+        {
+            if (_bDraw)
+            {
+                _sbHtmlBody.Append("<br class=\"" + env + "\"/>\r\n");
+            }
+        }
+
+        private void DrawDiv(string text, ref string env, bool bEncode)
+        {
+            if (_bDraw)
+            {
+                _sbHtmlBody.Append("<div class=\"" + env + "\">" + (bEncode ? WebUtility.HtmlEncode(text) : text) + "</div>\r\n");
+            }
+        }
+
+        private void DrawDoubleDashed(ref string env)
+        {
+            if (_bDraw)
+            {
+                _sbHtmlBody.Append("<hr class=\"double " + env + "\"/>\r\n");
+            }
+        }
+
+        /// <summary>The font, and once a style rule for class szName in the HTML copy.</summary>
+        private Font DoFont(string szName, string szFontName, float size, FontStyle style)
+        {
+            string szRule = "." + szName + "{font-family:'" + szFontName + "';font-size:" + size + "pt;font-weight:" + ((style & FontStyle.Bold) != 0 ? "bold" : "normal") + "}";
+            if (!_sbHtmlStyle.ToString().Contains(szRule))
+            {
+                _sbHtmlStyle.Append(szRule + "\r\n");
+            }
+            return new Font(szFontName, size, style);
+        }
+
+        /// <summary>The tranID of a Fiuu payment reply kept as JSON in trnpymNo, else trnpymNo.</summary>
+        private string GetFiuuTransId(string trnpymNo)
+        {
+            try
+            {
+                JObject reply = JObject.Parse(trnpymNo);
+                return reply["tranID"] != null ? reply["tranID"].ToString() : trnpymNo;
+            }
+            catch (JsonReaderException)
+            {
+                return trnpymNo;
+            }
+        }
 }
 }
