@@ -220,7 +220,7 @@ namespace SqlServer
             if (t.Is("DECLARE"))
             {
                 DeclareStmt decl = new DeclareStmt();
-                do
+                while (true)
                 {
                     Tok v = Next();
                     if (v.Kind != TokKind.Var) throw SyntaxError(v);
@@ -230,8 +230,9 @@ namespace SqlServer
                         type.AddRange(TakeParenGroup());
                     }
                     decl.Vars.Add(new KeyValuePair<string, List<Tok>>(v.Text, type));
-                } while (Peek() != null && Peek().Text == "," && _pos++ >= 0);
-                return decl;
+                    if (Peek() == null || Peek().Text != ",") return decl;
+                    _pos++;
+                }
             }
             if (t.Is("SET"))
             {
