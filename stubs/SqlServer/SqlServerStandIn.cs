@@ -15,9 +15,7 @@ namespace SqlServer
         public static readonly SqlServerFactory Instance = new SqlServerFactory();
 
         public override DbConnection CreateConnection() { return new SqlServerConnection(); }
-        public override DbCommand CreateCommand() { return new SqlServerCommand(); }
         public override DbDataAdapter CreateDataAdapter() { return new SqlServerDataAdapter(); }
-        public override DbParameter CreateParameter() { return new SqliteParameter(); }
     }
 
     public sealed class SqlServerDataAdapter : DbDataAdapter

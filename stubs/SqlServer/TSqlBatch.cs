@@ -140,10 +140,10 @@ namespace SqlServer
                     i = nEnd + 1;
                     continue;
                 }
-                if (char.IsLetter(c) || c == '_' || c == '@' || c == '#')
+                if (char.IsLetter(c) || c == '_' || c == '@')
                 {
                     int j = i + 1;
-                    while (j < sql.Length && (char.IsLetterOrDigit(sql[j]) || sql[j] == '_' || sql[j] == '@' || sql[j] == '#' || sql[j] == '$')) j++;
+                    while (j < sql.Length && (char.IsLetterOrDigit(sql[j]) || sql[j] == '_' || sql[j] == '@')) j++;
                     toks.Add(new Tok(c == '@' ? TokKind.Var : TokKind.Word, sql.Substring(i, j - i)));
                     i = j;
                     continue;
@@ -173,9 +173,9 @@ namespace SqlServer
 
         // ---- parsing ----
 
-        Tok Peek(int n = 0) { return _pos + n < _toks.Count ? _toks[_pos + n] : null; }
+        Tok Peek() { return _pos < _toks.Count ? _toks[_pos] : null; }
 
-        bool PeekIs(string word, int n = 0) { Tok t = Peek(n); return t != null && t.Is(word); }
+        bool PeekIs(string word) { Tok t = Peek(); return t != null && t.Is(word); }
 
         Tok Next()
         {
@@ -492,7 +492,6 @@ namespace SqlServer
             {
                 if (sb.Length > 0) sb.Append(' ');
                 if (t.Kind == TokKind.Str) sb.Append('\'').Append(t.Text.Replace("'", "''")).Append('\'');
-                else if (t.Kind == TokKind.Word && t.Text.Contains(" ")) sb.Append('"').Append(t.Text).Append('"');
                 else sb.Append(t.Text);
             }
             return sb.ToString();
