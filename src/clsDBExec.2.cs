@@ -58,9 +58,9 @@ namespace torvaBex
             strCmd += " Select 1 \r\n";
             aSet = new System.Data.DataSet();
             mdSqlComm.mdSQLFillData(strCmd, aSet, false, null);
-            // Only the success path selects an integer; any other first value is the message text
-            // and goes to szErr.
-            if (aSet.Tables[0].Rows[0][0] is int)
+            // Only the success path selects 1; any other first value (a message text, or the -1 of
+            // a rolled-back document name) goes to szErr.
+            if (aSet.Tables[0].Rows[0][0] is int && Conversions.ToInteger(aSet.Tables[0].Rows[0][0]) == 1)
             {
                 burn = true;
             }

@@ -281,6 +281,7 @@ namespace torvaBex
 						env = "fontL nobreak";
 						DrawCentre(text, ref fontQueueNo, e.MarginBounds.Left, ref top, e.MarginBounds.Right, e.Graphics, e, ref env);
 						top = (int)Math.Round(top + (size.Height + 2f));
+						fontQueueNo.Dispose();
 						DrawLine(ref fontSmall, e.MarginBounds.Left, ref top, e.MarginBounds.Right, e.Graphics, false);
 						if (DoPage(ref top, ref _bDraw, ref e))
 						{
@@ -301,6 +302,8 @@ namespace torvaBex
 							e.Graphics.DrawImage(logo, new Point((int)Math.Round((e.MarginBounds.Right - logo.Width) / 2.0), top));
 						}
 						top += logo.Height + 10;
+						logo.Dispose();
+						logoStream.Dispose();
 					}
 					if (DoPage(ref top, ref _bDraw, ref e))
 					{
@@ -877,12 +880,11 @@ namespace torvaBex
 									DataRow otherRow = detailTable.Rows[j];
 									if (Information.IsDBNull(otherRow["delete"]) || Operators.ConditionalCompareObjectEqual(otherRow["delete"], false, false))
 									{
-										// Two lines merge only when both have non-negative
+										// Two lines merge only when both have positive
 										// quantities, the same unit price (LineTotal / qty), the
 										// same receipt name, no add-on or discount amounts, no
-										// points redeemed, and the later line is not a refund. A
-										// zero quantity throws here because of the division.
-										if (!Information.IsDBNull(otherRow["trndtlQty"]) && !Information.IsDBNull(baseRow["trndtlQty"]) && mdDBUtil.mdVal(otherRow["trndtlQty"]) >= 0.0 && mdDBUtil.mdVal(baseRow["trndtlQty"]) >= 0.0 && decimal.Compare(Conversions.ToDecimal(Operators.DivideObject(otherRow["LineTotal"], otherRow["trndtlQty"])), Conversions.ToDecimal(Operators.DivideObject(baseRow["LineTotal"], baseRow["trndtlQty"]))) == 0 && Operators.ConditionalCompareObjectEqual(otherRow["trndtlRcpName"], baseRow["trndtlRcpName"], false) && mdDBUtil.mdVal(baseRow["trndtlPropAddAmt"]) == 0.0 && mdDBUtil.mdVal(baseRow["trndtlPropMinusAmt"]) == 0.0 && mdDBUtil.mdVal(baseRow["trndtlPropMinusPercent"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlPropAddAmt"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlPropMinusAmt"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlPropMinusPercent"]) == 0.0 && mdDBUtil.mdVal(baseRow["trndtlPointRedeem"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlPointRedeem"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlRfnHdrId"]) == 0.0)
+										// points redeemed, and the later line is not a refund.
+										if (!Information.IsDBNull(otherRow["trndtlQty"]) && !Information.IsDBNull(baseRow["trndtlQty"]) && mdDBUtil.mdVal(otherRow["trndtlQty"]) > 0.0 && mdDBUtil.mdVal(baseRow["trndtlQty"]) > 0.0 && decimal.Compare(Conversions.ToDecimal(Operators.DivideObject(otherRow["LineTotal"], otherRow["trndtlQty"])), Conversions.ToDecimal(Operators.DivideObject(baseRow["LineTotal"], baseRow["trndtlQty"]))) == 0 && Operators.ConditionalCompareObjectEqual(otherRow["trndtlRcpName"], baseRow["trndtlRcpName"], false) && mdDBUtil.mdVal(baseRow["trndtlPropAddAmt"]) == 0.0 && mdDBUtil.mdVal(baseRow["trndtlPropMinusAmt"]) == 0.0 && mdDBUtil.mdVal(baseRow["trndtlPropMinusPercent"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlPropAddAmt"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlPropMinusAmt"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlPropMinusPercent"]) == 0.0 && mdDBUtil.mdVal(baseRow["trndtlPointRedeem"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlPointRedeem"]) == 0.0 && mdDBUtil.mdVal(otherRow["trndtlRfnHdrId"]) == 0.0)
 										{
 											// Amounts are added into the earlier row, and the
 											// later row is marked deleted. For example, two lines
@@ -2209,6 +2211,8 @@ namespace torvaBex
 							e.Graphics.DrawImage(footerImage, new Point((int)Math.Round((e.MarginBounds.Right - footerImage.Width) / 2.0), top));
 						}
 						top += footerImage.Height + 10;
+						footerImage.Dispose();
+						footerStream.Dispose();
 						if (DoPage(ref top, ref _bDraw, ref e))
 						{
 							return;
@@ -2266,6 +2270,7 @@ namespace torvaBex
 								e.Graphics.DrawImage(qrImage, new Rectangle((int)Math.Round((e.MarginBounds.Right - qrSize) / 2.0), top, qrSize, qrSize), new Rectangle(0, 0, qrImage.Width, qrImage.Height), GraphicsUnit.Pixel);
 							}
 							top += qrSize + 2;
+							qrImage.Dispose();
 							if (DoPage(ref top, ref _bDraw, ref e))
 							{
 								return;
@@ -2297,8 +2302,12 @@ namespace torvaBex
 				}
 				finally
 				{
-					// fontHilight is not disposed here, because it is an alias of another font.
-					// The font for the queue number is never disposed.
+					// fontHilight is disposed on its own only under bit 8; otherwise it is an alias of
+					// another font.
+					if ((printOptions & 8) == 8)
+					{
+						fontHilight.Dispose();
+					}
 					fontSmall.Dispose();
 					fontTiny.Dispose();
 					fontMedium.Dispose();

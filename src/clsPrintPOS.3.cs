@@ -283,10 +283,10 @@ namespace torvaBex
 			}
 			finally
 			{
-				// Only fontS, fontM and fontL are disposed here.
 				fontS.Dispose();
 				fontM.Dispose();
 				fontL.Dispose();
+				fontAddr.Dispose();
 			}
 		}
 	}

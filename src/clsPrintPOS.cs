@@ -515,7 +515,7 @@ select Count(*) as Qty, ISNull(SUM(trnhdrRoundAmt-trnhdrTotalAmt),0) as 'Amount'
 
 -- Tbl 35
 set @Pax=(select SUM(trnhdrPax)  from VTrnHdr  where    trnhdrVoidDate is  null and   {4}   )
-if(@Pax>1) begin
+if(@Pax>0) begin
 	select @Pax as PAX,SUM(trnhdrRoundAmt)/@Pax as 'AvgSpent' from VTrnHdr  where    trnhdrVoidDate is  null and   {4} 
 end else begin
 	select 0 as PAX,0	as 'AvgSpent'
@@ -1207,7 +1207,7 @@ SELECT	sum(trndtlRcpLineAmt) as Amount, SUM(trndtlQty) as Qty, catitmid, Desp1 a
 FROM (
 	SELECT	Desp1, trndtlRcpLineAmt, trndtlQty, catitmid, CASE WHEN (VTrnDtl.stoitmid=0) THEN ISNULL(mncatHierachyName,'Non') ELSE CatName END as mncatHierachyName
 	FROM    VTrnDtl LEFT OUTER JOIN VCatHierachy ON VTrnDtl.catitmid = VCatHierachy.mncatid
-    WHERE   {4}
+    WHERE   trnhdrVoidDate is null and {4}
 ) x
 group by catitmid, mncatHierachyName, Desp1
 order by catitmid, mncatHierachyName, Desp1
@@ -1457,7 +1457,7 @@ select Count(*) as Qty, ISNull(SUM(trnhdrRoundAmt-trnhdrTotalAmt),0) as 'Amount'
 ------StatisticPax--------
 -- Tbl 7
 set @Pax=(select SUM(trnhdrPax)  from @tblTrnHdr  where    trnhdrVoidDate is  null and   {4}   )
-if(@Pax>1) begin
+if(@Pax>0) begin
 	select @Pax as PAX,SUM(trnhdrRoundAmt)/@Pax as 'AvgSpent' from @tblTrnHdr  where    trnhdrVoidDate is  null and   {4} 
 end else begin
 	select 0 as PAX,0	as 'AvgSpent'
@@ -2274,7 +2274,7 @@ select Count(*) as Qty, ISNull(SUM(trnhdrRoundAmt-trnhdrTotalAmt),0) as 'Amount'
 
 -- Tbl 35
 set @Pax=(select SUM(trnhdrPax)  from VTrnHdr  where    trnhdrVoidDate is  null and   {4}   )
-if(@Pax>1) begin
+if(@Pax>0) begin
 	select @Pax as PAX,SUM(trnhdrRoundAmt)/@Pax as 'AvgSpent' from VTrnHdr  where    trnhdrVoidDate is  null and   {4} 
 end else begin
 	select 0 as PAX,0	as 'AvgSpent'

@@ -28,10 +28,13 @@ namespace torvaBex.Tests
             Query("UPDATE TCommon SET comInt32=1 WHERE comid IN (135, 136)");
             AddLine(1, 3, "Nasi Lemak", 1, 5.00m, 1);
             AddLine(1, 4, "Free Sambal", 1, 0, 1);
+            // A quantity of zero has no unit price to compare: the line prints unmerged.
+            AddLine(1, 5, "Takeaway Box", 0, 0.50m, 1);
             string szHtml = Receipt(1);
             Assert.Equal(1, Count(szHtml, ">Nasi Lemak<"));
             Assert.Contains(">3</div>\r\n<div class=\"fontS c2 nobreak\">Nasi Lemak</div>\r\n<div class=\"fontS c3\">15.00<", szHtml);
             Assert.DoesNotContain("Free Sambal", szHtml);
+            Assert.Contains(">Takeaway Box<", szHtml);
         }
 
         [Fact]
