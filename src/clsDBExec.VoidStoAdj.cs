@@ -1,14 +1,6 @@
 using System;
-using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System.Data;
-using System.Web.UI;
-using System.Web;
-using System.Web.SessionState;
-using System.Web.Security;
-using System.Web.Profile;
-using Newtonsoft.Json;
-using System.Runtime.CompilerServices;
 
 
 namespace torvaBex
@@ -26,8 +18,8 @@ namespace torvaBex
             // 1. Void STAdj Header
             // 2. Void STAdj Items
             string strCmd;
-            System.Data.DataSet aSet;
-            bool burn = default;
+            System.Data.DataSet ds;
+            bool retValue = default;
             strCmd = "";
             strCmd += " declare @Count int \r\n";
             strCmd += " declare @docUserNameid int \r\n";
@@ -56,21 +48,21 @@ namespace torvaBex
             strCmd += " COMMIT TRANSACTION \r\n";
 
             strCmd += " Select 1 \r\n";
-            aSet = new System.Data.DataSet();
-            mdSqlComm.mdSQLFillData(strCmd, aSet, false, null);
+            ds = new System.Data.DataSet();
+            mdSqlComm.mdSQLFillData(strCmd, ds, false, null);
             // Only the success path selects 1; any other first value (a message text, or the -1 of
             // a rolled-back document name) goes to szErr.
-            if (aSet.Tables[0].Rows[0][0] is int && Conversions.ToInteger(aSet.Tables[0].Rows[0][0]) == 1)
+            if (ds.Tables[0].Rows[0][0] is int && Conversions.ToInteger(ds.Tables[0].Rows[0][0]) == 1)
             {
-                burn = true;
+                retValue = true;
             }
             else
             {
-                szErr = Conversions.ToString(aSet.Tables[0].Rows[0][0]);
-                burn = false;
+                szErr = Conversions.ToString(ds.Tables[0].Rows[0][0]);
+                retValue = false;
             }
 
-            return burn;
+            return retValue;
         } // VoidStoAdj
     }
 }

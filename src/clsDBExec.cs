@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Linq;
 using System.Text;
 
 namespace torvaBex
@@ -68,7 +67,7 @@ namespace torvaBex
         {
             System.Text.StringBuilder szField = new System.Text.StringBuilder();
             System.Text.StringBuilder szData = new System.Text.StringBuilder();
-            System.Text.StringBuilder mdwt = new System.Text.StringBuilder();                //for tie mdDBUtil.mdDBInstString
+            System.Text.StringBuilder szSet = new System.Text.StringBuilder();                // the SET list mdDBUtil.mdDBInstString also builds; not used here
 
             if (bKey)
             {
@@ -82,11 +81,11 @@ namespace torvaBex
             sqlTrans.AppendLine(" IF (" + szKey + "=0) BEGIN ");
             sqlTrans.AppendLine("   SET " + szKey + "=ABS(CHECKSUM(NewId())) ");
             sqlTrans.AppendLine(" IF (" + szKey + "=0) BEGIN ROLLBACK TRANSACTION SELECT -1 RETURN END ");
-            mdDBUtil.mdDBInstString(ref szField, ref szData, "docnameid", szKey, ref mdwt, true);
-            mdDBUtil.mdDBInstString(ref szField, ref szData, "docName", szVal, ref mdwt, bKey);
+            mdDBUtil.mdDBInstString(ref szField, ref szData, "docnameid", szKey, ref szSet, true);
+            mdDBUtil.mdDBInstString(ref szField, ref szData, "docName", szVal, ref szSet, bKey);
             // Passed as an expression so the inserted bchid matches the one used in the lookup
             // above.
-            mdDBUtil.mdDBInstString(ref szField, ref szData, "bchid", "(ISNULL((Select bchid FROM TCompany),0))", ref mdwt, true);
+            mdDBUtil.mdDBInstString(ref szField, ref szData, "bchid", "(ISNULL((Select bchid FROM TCompany),0))", ref szSet, true);
             string szTable = "TDocName";
             mdSqlTSql.mdSQLTransInsert(ref sqlTrans, ref szTable, ref szField, ref szData);
 
@@ -100,9 +99,9 @@ namespace torvaBex
         public static bool DeleteTrans(int trnhdrid)
         {
             bool retValue;
-            string mdwtField = "";
-            string mdwtData = "";
-            string mdwt = "";
+            string szField = "";
+            string szData = "";
+            string szSet = "";
             string szSql = "";
             System.Data.DataSet ds = new DataSet();
 
@@ -123,30 +122,30 @@ namespace torvaBex
             // one is removed.
             szSql += " SET @id=(SELECT trnhdrid FROM TTrnHdr WHERE trnhdrDpstRefid=" + ds.Tables[0].Rows[0]["trnhdrid"] + ")" + "\r\n";
             szSql += " IF @id is not null BEGIN \r\n";
-            mdDBUtil.mdDBInstString(ref mdwtField, ref mdwtData, "trnhdrVoidDate", "NULL", ref mdwt, true);
-            mdDBUtil.mdDBInstString(ref mdwtField, ref mdwtData, "trnhdrVoidUserDocid", 0, ref mdwt, false);
-            mdDBUtil.mdDBInstString(ref mdwtField, ref mdwtData, "trnhdrVoidReasonStr", "", ref mdwt, false);
-            mdDBUtil.mdDBInstString(ref mdwtField, ref mdwtData, "trnhdrDpstRefid", "NULL", ref mdwt, true);
+            mdDBUtil.mdDBInstString(ref szField, ref szData, "trnhdrVoidDate", "NULL", ref szSet, true);
+            mdDBUtil.mdDBInstString(ref szField, ref szData, "trnhdrVoidUserDocid", 0, ref szSet, false);
+            mdDBUtil.mdDBInstString(ref szField, ref szData, "trnhdrVoidReasonStr", "", ref szSet, false);
+            mdDBUtil.mdDBInstString(ref szField, ref szData, "trnhdrDpstRefid", "NULL", ref szSet, true);
             string szTable = "TTrnHdr";
-            mdSqlTSql.mdSQLTransSet(ref szSql, ref szTable, mdwt, "trnhdrid=@id");
+            mdSqlTSql.mdSQLTransSet(ref szSql, ref szTable, szSet, "trnhdrid=@id");
             szSql += " END \r\n";
             for (int i = 0; i <= ds.Tables[1].Rows.Count - 1; i++)
             {
                 // Detail lines with odrdtlid 0 are not tied to an order line and have no paid
                 // quantity to reverse.
-                if (Convert.ToInt32(ds.Tables[1].AsEnumerable().ElementAtOrDefault(i)["odrdtlid"]) == 0)
+                if (Convert.ToInt32(ds.Tables[1].Rows[i]["odrdtlid"]) == 0)
                 {
                     continue;
                 }
                 szTable = "TOdrDtl";
                 // Subtracts this line's quantity, so a detail line listed twice for the same order
                 // line reduces it twice.
-                mdSqlTSql.mdSQLTransSet(ref szSql, ref szTable, "odrdtlQtyPaid=odrdtlQtyPaid-" + ds.Tables[1].AsEnumerable().ElementAtOrDefault(i)["trndtlQty"], "odrdtlid=" + ds.Tables[1].AsEnumerable().ElementAtOrDefault(i)["odrdtlid"]);
+                mdSqlTSql.mdSQLTransSet(ref szSql, ref szTable, "odrdtlQtyPaid=odrdtlQtyPaid-" + ds.Tables[1].Rows[i]["trndtlQty"], "odrdtlid=" + ds.Tables[1].Rows[i]["odrdtlid"]);
             }
             // The order is taken from the first detail line only; finished means every line of
             // that order is fully paid after the reversal above.
-            szSql += " SELECT @tmpBit=(CASE WHEN((select COUNT(*) from TOdrDtl where odrdtlQty=odrdtlQtyPaid and odrhdrid=" + ds.Tables[1].AsEnumerable().ElementAtOrDefault(0)["odrhdrid"] + ") = (select COUNT(*) from TOdrDtl where odrhdrid=" + ds.Tables[1].AsEnumerable().ElementAtOrDefault(0)["odrhdrid"] + ")) THEN  1 ELSE 0 end) " + "\r\n";
-            szSql += " UPDATE TOdrHdr SET odrhdrFinish=@tmpBit WHERE odrhdrid=" + ds.Tables[1].AsEnumerable().ElementAtOrDefault(0)["odrhdrid"] + "\r\n";
+            szSql += " SELECT @tmpBit=(CASE WHEN((select COUNT(*) from TOdrDtl where odrdtlQty=odrdtlQtyPaid and odrhdrid=" + ds.Tables[1].Rows[0]["odrhdrid"] + ") = (select COUNT(*) from TOdrDtl where odrhdrid=" + ds.Tables[1].Rows[0]["odrhdrid"] + ")) THEN  1 ELSE 0 end) " + "\r\n";
+            szSql += " UPDATE TOdrHdr SET odrhdrFinish=@tmpBit WHERE odrhdrid=" + ds.Tables[1].Rows[0]["odrhdrid"] + "\r\n";
             mdSqlTSql.mdSQLTransDelete(ref szSql, "TTrnHdr", "trnhdrid=" + trnhdrid);
             mdSqlTSql.mdSQLTransDelete(ref szSql, "TTrnDtl", "trnhdrid=" + trnhdrid);
             mdSqlTSql.mdSQLTransDelete(ref szSql, "TTrnPym", "trnhdrid=" + trnhdrid);
@@ -159,13 +158,13 @@ namespace torvaBex
             {
                 System.Data.DataTable dt = new DataTable();
                 mdSqlComm.mdSQLFillData(szSql, dt);
-                if (dt.AsEnumerable().ElementAtOrDefault(0)[0] is int && Convert.ToInt32(dt.AsEnumerable().ElementAtOrDefault(0)[0]) == 1)
+                if (dt.Rows[0][0] is int && Convert.ToInt32(dt.Rows[0][0]) == 1)
                 {
                     retValue = true;
                 }
                 else
                 {
-                    clsCommon.LogException("clsDBExec.DeleteTrans.ReturnError : " + dt.AsEnumerable().ElementAtOrDefault(0)[0]);
+                    clsCommon.LogException("clsDBExec.DeleteTrans.ReturnError : " + dt.Rows[0][0]);
                     retValue = false;
                 }
             }
