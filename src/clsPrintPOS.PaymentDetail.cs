@@ -17,19 +17,12 @@ namespace torvaBex
         /// </summary>
         private bool PrintDtl_PaymentDetail(PrintPageEventArgs e, ref int nPntTop, Font fontS, Font fontM, Font fontL)
         {
-            // strData is reused for every string that is measured and drawn, so each szStr always
-            // belongs to the text just assigned.
+            // strData is reused for every string that is measured and drawn, and size always holds
+            // the measurement of the text just assigned.
             string strData = "";
-            SizeF szStr;
-            int objW2;
+            SizeF size;
             DataTable pvOther, pvCoupon, pvDeposit, pvTopUp;
             string strCode = "";
-            strData = "0,000.00";
-            szStr = e.Graphics.MeasureString(strData, fontS);
-            objW2 = (int)Math.Round(szStr.Width);
-            strData = "RC00000000000000"; 
-            szStr = e.Graphics.MeasureString(strData, fontS);
-            objW2 = (int)Math.Round(szStr.Width);
             // The four tables are read from _dsPnt by name. Each must exist in the data set,
             // because its Rows.Count is read straight away.
             pvOther = this._dsPnt.Tables["VTrnPymOther"];
@@ -40,13 +33,13 @@ namespace torvaBex
             if (pvOther.Rows.Count > 0 || pvDeposit.Rows.Count > 0 || pvTopUp.Rows.Count > 0 || pvCoupon.Rows.Count > 0)
             {
                 strData = "Payment Detail";
-                szStr = e.Graphics.MeasureString(strData, fontM);
+                size = e.Graphics.MeasureString(strData, fontM);
                 string strTag = "fontM";
                 DrawCentre(strData, ref fontM, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag);
                 // Each printed line moves the cursor down by the measured text height plus one
                 // unit of spacing. For example, a height of 14.6 moves nPntTop from 100 to
                 // Math.Round(115.6) = 116.
-                nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                 // This check follows every advance of nPntTop. When DoPage returns true, the
                 // method stops at once and returns false, and nothing more is drawn on this page.
                 if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
@@ -65,10 +58,10 @@ namespace torvaBex
                     if (pvDeposit.Rows.Count > 0 || pvTopUp.Rows.Count > 0 || pvCoupon.Rows.Count > 0)
                     {
                         strData = "---Sales---";
-                        szStr = e.Graphics.MeasureString(strData, fontS);
+                        size = e.Graphics.MeasureString(strData, fontS);
                         strTag = "fontS";
                         DrawCentre(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag);
-                        nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                        nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                         if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                         {
                             return false;
@@ -83,7 +76,7 @@ namespace torvaBex
                         DataRow row = pvOther.Rows[i];
                         // The comparison passes false for text comparison, so it is a binary,
                         // case-sensitive match. "Cash" and "CASH" open separate groups.
-                        if (Operators.ConditionalCompareObjectNotEqual(row["pymtypeName"], (object)strCode, false))
+                        if (Operators.ConditionalCompareObjectNotEqual(row["pymtypeName"], strCode, false))
                         {
                             // The first row has no earlier group to close. From the second row on,
                             // a change of name first prints the footer of the group just finished:
@@ -100,7 +93,7 @@ namespace torvaBex
                                 // once, after both are drawn. For example, three receipts of type
                                 // Cash give "Total Cash (3) ".
                                 strData = "Total " + strCode + " (" + Conversions.ToString(nNo) + ") ";
-                                szStr = e.Graphics.MeasureString(strData, fontS);
+                                size = e.Graphics.MeasureString(strData, fontS);
                                 strTag = "fontS c2";
                                 if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                                 {
@@ -110,13 +103,13 @@ namespace torvaBex
                                 // leading minus for negatives. 1234.5 prints as "1,234.50" and
                                 // -1234.5 prints as "-1,234.50".
                                 strData = dTot.ToString("#,##0.00;-#,##0.00");
-                                szStr = e.Graphics.MeasureString(strData, fontS);
+                                size = e.Graphics.MeasureString(strData, fontS);
                                 strTag = "fontS c1";
                                 if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                                 {
                                     return false;
                                 }
-                                nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                                nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                                 if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                                 {
                                     return false;
@@ -134,13 +127,13 @@ namespace torvaBex
                             // The sales group heading is wrapped as "-- name --". The deposit,
                             // top-up and coupon headings print the bare name.
                             strData = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("-- ", row["pymtypeName"]), " --"));
-                            szStr = e.Graphics.MeasureString(strData, fontM);
+                            size = e.Graphics.MeasureString(strData, fontM);
                             strTag = "fontS";
                             if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
-                            nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                            nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                             if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                             {
                                 return false;
@@ -159,20 +152,20 @@ namespace torvaBex
                         // The receipt string and the amount are drawn on the same line, with the
                         // receipt on the left and the amount right-aligned.
                         strData = Conversions.ToString(row["trnhdrRcpStr"]);
-                        szStr = e.Graphics.MeasureString(strData, fontS);
+                        size = e.Graphics.MeasureString(strData, fontS);
                         strTag = "fontS c31";
                         if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                         {
                             return false;
                         }
                         strData = Conversions.ToDecimal(pvOther.Rows[i]["trnpymAmt"]).ToString("#,##0.00;-#,##0.00");
-                        szStr = e.Graphics.MeasureString(strData, fontS);
+                        size = e.Graphics.MeasureString(strData, fontS);
                         strTag = "fontS c33";
                         if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                         {
                             return false;
                         }
-                        nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                        nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                         if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                         {
                             return false;
@@ -188,20 +181,20 @@ namespace torvaBex
                                 return false;
                             }
                             strData = "Total " + strCode + " (" + Conversions.ToString(nNo) + ") ";
-                            szStr = e.Graphics.MeasureString(strData, fontS);
+                            size = e.Graphics.MeasureString(strData, fontS);
                             strTag = "fontS c2";
                             if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
                             strData = dTot.ToString("#,##0.00;-#,##0.00");
-                            szStr = e.Graphics.MeasureString(strData, fontS);
+                            size = e.Graphics.MeasureString(strData, fontS);
                             strTag = "fontS c1";
                             if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
-                            nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                            nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                             if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                             {
                                 return false;
@@ -228,10 +221,10 @@ namespace torvaBex
                 if (pvDeposit.Rows.Count > 0)
                 {
                     strData = "---Deposit---";
-                    szStr = e.Graphics.MeasureString(strData, fontS);
+                    size = e.Graphics.MeasureString(strData, fontS);
                     strTag = "fontS";
                     DrawCentre(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag);
-                    nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                    nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                     if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                     {
                         return false;
@@ -241,7 +234,7 @@ namespace torvaBex
                     for (int i = 0; i <= pvDeposit.Rows.Count - 1; i++)
                     {
                         DataRow row = pvDeposit.Rows[i];
-                        if (Operators.ConditionalCompareObjectNotEqual(row["pymtypeName"], (object)strCode, false))
+                        if (Operators.ConditionalCompareObjectNotEqual(row["pymtypeName"], strCode, false))
                         {
                             if (i > 0) {
                                 DrawLine(ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, false);
@@ -249,18 +242,18 @@ namespace torvaBex
                                     return false;
                                 }
                                 strData = "Total "+strCode+" (" + Conversions.ToString(nNo) + ") ";
-                                szStr = e.Graphics.MeasureString(strData, fontS);
+                                size = e.Graphics.MeasureString(strData, fontS);
                                 strTag = "fontS c2";
                                 if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true)) {
                                     return false;
                                 }
                                 strData = dTot.ToString("#,##0.00;-#,##0.00");
-                                szStr = e.Graphics.MeasureString(strData, fontS);
+                                size = e.Graphics.MeasureString(strData, fontS);
                                 strTag = "fontS c1";
                                 if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true)) {
                                     return false;
                                 }
-                                nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                                nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                                 if (this.DoPage(ref nPntTop, ref this._bDraw, ref e)) {
                                     return false;
                                 }
@@ -273,12 +266,12 @@ namespace torvaBex
                             // The deposit group heading is the bare pymtypeName, without the
                             // dashes used under Sales.
                             strData = Conversions.ToString(row["pymtypeName"]);
-                            szStr = e.Graphics.MeasureString(strData, fontM);
+                            size = e.Graphics.MeasureString(strData, fontM);
                             strTag = "fontS";
                             if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true)) {
                                 return false;
                             }
-                            nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                            nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                             if (this.DoPage(ref nPntTop, ref this._bDraw, ref e)) {
                                 return false;
                             }
@@ -288,19 +281,19 @@ namespace torvaBex
                         dTot = Conversions.ToDecimal(Operators.AddObject(dTot , pvDeposit.Rows[i]["trnpymAmt"]));
 
                         strData = Conversions.ToString(row["trnhdrRcpStr"]);
-                        szStr = e.Graphics.MeasureString(strData, fontS);
+                        size = e.Graphics.MeasureString(strData, fontS);
                         strTag = "fontS c31";
                         if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                         {
                             return false;
                         }
                         strData = Conversions.ToDecimal(pvDeposit.Rows[i]["trnpymAmt"]).ToString("#,##0.00;-#,##0.00");
-                        szStr = e.Graphics.MeasureString(strData, fontS);
+                        size = e.Graphics.MeasureString(strData, fontS);
                         strTag = "fontS c33";
                         if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true)) {
                             return false;
                         }
-                        nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                        nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                         if (this.DoPage(ref nPntTop, ref this._bDraw, ref e)) {
                             return false;
                         }
@@ -313,20 +306,20 @@ namespace torvaBex
                                 return false;
                             }
                             strData = "Total " + strCode + " (" + Conversions.ToString(nNo) + ") ";
-                            szStr = e.Graphics.MeasureString(strData, fontS);
+                            size = e.Graphics.MeasureString(strData, fontS);
                             strTag = "fontS c2";
                             if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
                             strData = dTot.ToString("#,##0.00;-#,##0.00");
-                            szStr = e.Graphics.MeasureString(strData, fontS);
+                            size = e.Graphics.MeasureString(strData, fontS);
                             strTag = "fontS c1";
                             if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
-                            nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                            nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                             if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                             {
                                 return false;
@@ -348,10 +341,10 @@ namespace torvaBex
                 if (pvTopUp.Rows.Count > 0)
                 {
                     strData = "---Top Up---";
-                    szStr = e.Graphics.MeasureString(strData, fontS);
+                    size = e.Graphics.MeasureString(strData, fontS);
                     strTag = "fontS";
                     DrawCentre(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag);
-                    nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                    nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                     if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                     {
                         return false;
@@ -359,7 +352,7 @@ namespace torvaBex
                     for (int i = 0; i <= pvTopUp.Rows.Count - 1; i++)
                     {
                         DataRow row = pvTopUp.Rows[i];
-                        if (Operators.ConditionalCompareObjectNotEqual(row["pymtypeName"], (object)strCode, false))
+                        if (Operators.ConditionalCompareObjectNotEqual(row["pymtypeName"], strCode, false))
                         {
                             if (i > 0)
                             {
@@ -369,20 +362,20 @@ namespace torvaBex
                                     return false;
                                 }
                                 strData = "Total " + strCode + " (" + Conversions.ToString(nNo) + ") ";
-                                szStr = e.Graphics.MeasureString(strData, fontS);
+                                size = e.Graphics.MeasureString(strData, fontS);
                                 strTag = "fontS c2";
                                 if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                                 {
                                     return false;
                                 }
                                 strData = dTot.ToString("#,##0.00;-#,##0.00");
-                                szStr = e.Graphics.MeasureString(strData, fontS);
+                                size = e.Graphics.MeasureString(strData, fontS);
                                 strTag = "fontS c1";
                                 if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                                 {
                                     return false;
                                 }
-                                nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                                nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                                 if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                                 {
                                     return false;
@@ -395,13 +388,13 @@ namespace torvaBex
                                 dTot = 0; nNo = 0;
                             }
                             strData = Conversions.ToString(row["pymtypeName"]);
-                            szStr = e.Graphics.MeasureString(strData, fontM);
+                            size = e.Graphics.MeasureString(strData, fontM);
                             strTag = "fontS";
                             if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
-                            nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                            nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                             if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                             {
                                 return false;
@@ -412,19 +405,19 @@ namespace torvaBex
                         dTot = Conversions.ToDecimal(Operators.AddObject(dTot , pvTopUp.Rows[i]["trnpymAmt"]));
 
                         strData = Conversions.ToString(row["trnhdrRcpStr"]);
-                        szStr = e.Graphics.MeasureString(strData, fontS);
+                        size = e.Graphics.MeasureString(strData, fontS);
                         strTag = "fontS c31";
                         if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                         {
                             return false;
                         } 
                         strData = Conversions.ToDecimal(pvTopUp.Rows[i]["trnpymAmt"]).ToString("#,##0.00;-#,##0.00");
-                        szStr = e.Graphics.MeasureString(strData, fontS);
+                        size = e.Graphics.MeasureString(strData, fontS);
                         strTag = "fontS c33";
                         if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true)) {
                             return false;
                         }
-                        nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                        nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                         if (this.DoPage(ref nPntTop, ref this._bDraw, ref e)) {
                             return false;
                         }
@@ -437,19 +430,19 @@ namespace torvaBex
                                 return false;
                             }
                             strData = "Total " + strCode + " (" + Conversions.ToString(nNo) + ") ";
-                            szStr = e.Graphics.MeasureString(strData, fontS);
+                            size = e.Graphics.MeasureString(strData, fontS);
                             strTag = "fontS c2";
                             if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
                             strData = dTot.ToString("#,##0.00;-#,##0.00");
-                            szStr = e.Graphics.MeasureString(strData, fontS);
+                            size = e.Graphics.MeasureString(strData, fontS);
                             strTag = "fontS c1";
                             if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true)) {
                                 return false;
                             }
-                            nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                            nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                             if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                             {
                                 return false;
@@ -470,10 +463,10 @@ namespace torvaBex
                 if (pvCoupon.Rows.Count > 0)
                 {
                     strData = "---Coupon---";
-                    szStr = e.Graphics.MeasureString(strData, fontS);
+                    size = e.Graphics.MeasureString(strData, fontS);
                     strTag = "fontS";
                     DrawCentre(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag);
-                    nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                    nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                     if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                     {
                         return false;
@@ -481,7 +474,7 @@ namespace torvaBex
                     for (int i = 0; i <= pvCoupon.Rows.Count - 1; i++)
                     {
                         DataRow row = pvCoupon.Rows[i];
-                        if (Operators.ConditionalCompareObjectNotEqual(row["pymtypeName"], (object)strCode, false))
+                        if (Operators.ConditionalCompareObjectNotEqual(row["pymtypeName"], strCode, false))
                         {
                             if (i > 0)
                             {
@@ -491,20 +484,20 @@ namespace torvaBex
                                     return false;
                                 }
                                 strData = "Total " + strCode + " (" + Conversions.ToString(nNo) + ") ";
-                                szStr = e.Graphics.MeasureString(strData, fontS);
+                                size = e.Graphics.MeasureString(strData, fontS);
                                 strTag = "fontS c2";
                                 if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                                 {
                                     return false;
                                 }
                                 strData = dTot.ToString("#,##0.00;-#,##0.00");
-                                szStr = e.Graphics.MeasureString(strData, fontS);
+                                size = e.Graphics.MeasureString(strData, fontS);
                                 strTag = "fontS c1";
                                 if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                                 {
                                     return false;
                                 }
-                                nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                                nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                                 if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                                 {
                                     return false;
@@ -517,13 +510,13 @@ namespace torvaBex
                                 dTot = 0; nNo = 0;
                             }
                             strData = Conversions.ToString(row["pymtypeName"]);
-                            szStr = e.Graphics.MeasureString(strData, fontM);
+                            size = e.Graphics.MeasureString(strData, fontM);
                             strTag = "fontS";
                             if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
-                            nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                            nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                             if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                             {
                                 return false;
@@ -536,20 +529,20 @@ namespace torvaBex
                         nNo = decimal.Add(nNo , decimal.One);
                         dTot = Conversions.ToDecimal(Operators.AddObject(dTot , pvCoupon.Rows[i]["trnpymAmt"]));
                         strData = Conversions.ToString(row["trnhdrRcpStr"]);
-                        szStr = e.Graphics.MeasureString(strData, fontS);
+                        size = e.Graphics.MeasureString(strData, fontS);
                         strTag = "fontS c31";
                         if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                         {
                             return false;
                         }
                         strData = Conversions.ToDecimal(pvCoupon.Rows[i]["trnpymAmt"]).ToString("#,##0.00;-#,##0.00");
-                        szStr = e.Graphics.MeasureString(strData, fontS);
+                        size = e.Graphics.MeasureString(strData, fontS);
                         strTag = "fontS c33";
                         if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                         {
                             return false;
                         }
-                        nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                        nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                         if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                         {
                             return false;
@@ -563,20 +556,20 @@ namespace torvaBex
                                 return false;
                             }
                             strData = "Total " + strCode + " (" + Conversions.ToString(nNo) + ") ";
-                            szStr = e.Graphics.MeasureString(strData, fontS);
+                            size = e.Graphics.MeasureString(strData, fontS);
                             strTag = "fontS c2";
                             if (DrawOut(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
                             strData = dTot.ToString("#,##0.00;-#,##0.00");
-                            szStr = e.Graphics.MeasureString(strData, fontS);
+                            size = e.Graphics.MeasureString(strData, fontS);
                             strTag = "fontS c1";
                             if (DrawRight(strData, ref fontS, e.MarginBounds.Left, ref nPntTop, e.MarginBounds.Right, e.Graphics, e, ref strTag, true))
                             {
                                 return false;
                             }
-                            nPntTop = (int)Math.Round((double)((float)nPntTop + (szStr.Height + 1f)));
+                            nPntTop = (int)Math.Round(nPntTop + (size.Height + 1f));
                             if (this.DoPage(ref nPntTop, ref this._bDraw, ref e))
                             {
                                 return false;
