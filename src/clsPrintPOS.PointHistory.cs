@@ -2,9 +2,7 @@ using Microsoft.VisualBasic;
 using System;
 using System.Data;
 using System.Drawing;
-using System.Drawing.Text;
 using System.Drawing.Printing;
-using torvaBex;
 using Microsoft.VisualBasic.CompilerServices;
 
 namespace torvaBex
@@ -31,7 +29,7 @@ namespace torvaBex
 			Font fontM = DoFont("fontM", _szFontRptName, 10f, FontStyle.Bold);
 			Font fontL = DoFont("fontL", _szFontRptName, 13f, FontStyle.Bold);
 			Font fontAddr = DoFont("fontAddr", _szFontRptName, 9f, FontStyle.Regular);
-			SizeF sz;
+			SizeF size;
 			string s;
 			string szFont;
 			DataTable dt;
@@ -39,30 +37,30 @@ namespace torvaBex
 			try
 			{
 				s = DateAndTime.Now.ToString("dd/MM/yyyy");
-				sz = e.Graphics.MeasureString(s, fontS);
+				size = e.Graphics.MeasureString(s, fontS);
 				// The date column width is the measured width of a dd/MM/yyyy string plus 5 of
 				// spacing.
-				nPDate = System.Convert.ToInt32(Math.Round(sz.Width + 5));
+				nPDate = System.Convert.ToInt32(Math.Round(size.Width + 5));
 				s = "100000";
-				sz = e.Graphics.MeasureString(s, fontS);
+				size = e.Graphics.MeasureString(s, fontS);
 				// The point column is sized for a six-digit figure, so larger values may run past
 				// it.
-				nPPoint = System.Convert.ToInt32(Math.Round(sz.Width));
+				nPPoint = System.Convert.ToInt32(Math.Round(size.Width));
 				nPos = e.MarginBounds.Top;
 				if (!DoPage(ref nPos, ref _bDraw, ref e))
 				{
 					s = Conversions.ToString(_dtCompInfo.Rows[0]["cmpActComName"]);
 					szFont = "fontM";
 					DrawCentre(s, ref fontM, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont);
-					// This advance uses sz from the "100000" measurement in fontS, not the height
+					// This advance uses size from the "100000" measurement in fontS, not the height
 					// of the header just drawn.
-					nPos = System.Convert.ToInt32(Math.Round(nPos + 5 + sz.Height));
+					nPos = System.Convert.ToInt32(Math.Round(nPos + 5 + size.Height));
 					if (!DoPage(ref nPos, ref _bDraw, ref e))
 					{
 						s = Conversions.ToString(_dtCompInfo.Rows[0]["cmpFullAddr"]);
 						szFont = "fontAddr";
 						DrawCentre(s, ref fontAddr, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont);
-						nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+						nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 						if (!DoPage(ref nPos, ref _bDraw, ref e))
 						{
 							// The tax number line is printed only when the value is neither DB
@@ -72,40 +70,40 @@ namespace torvaBex
 								s = Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("(SST ID No : ", _dtCompInfo.Rows[0]["cmpSSTNo"]), ")"));
 								szFont = "fontAddr";
 								DrawCentre(s, ref fontAddr, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont);
-								nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+								nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 								if (DoPage(ref nPos, ref _bDraw, ref e)) {
 									return;
 								}
 							}
 							s = "Point History";
-							sz = e.Graphics.MeasureString(s, fontM);
+							size = e.Graphics.MeasureString(s, fontM);
 							szFont = "fontM";
 							DrawCentre(s, ref fontM, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont);
-							nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+							nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 							if (!DoPage(ref nPos, ref _bDraw, ref e))
 							{
 								s = _szPrintTitle;
-								sz = e.Graphics.MeasureString(s, fontM);
+								size = e.Graphics.MeasureString(s, fontM);
 								szFont = "fontM";
 								DrawCentre(s, ref fontM, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont);
-								nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+								nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 								if (!DoPage(ref nPos, ref _bDraw, ref e))
 								{
 									DrawLine(ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, false);
 									s = Conversions.ToString(Operators.ConcatenateObject("Card No. : ", _dsPnt.Tables["TCst"].Rows[0]["cstCardNum"]));
-									sz = e.Graphics.MeasureString(s, fontM);
+									size = e.Graphics.MeasureString(s, fontM);
 									szFont = "fontM";
 									DrawOut(s, ref fontM, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true);
-									nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+									nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 									if (!DoPage(ref nPos, ref _bDraw, ref e))
 									{
 										// The balance is converted with Conversions.ToInteger, so
 										// any fractional part is rounded away on the slip.
 										s = "Point Balance : " + Conversions.ToInteger(_dsPnt.Tables["TCstBalance"].Rows[0]["cstpointBalance"]);
-										sz = e.Graphics.MeasureString(s, fontM);
+										size = e.Graphics.MeasureString(s, fontM);
 										szFont = "fontM";
 										DrawOut(s, ref fontM, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true);
-										nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+										nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 										if (!DoPage(ref nPos, ref _bDraw, ref e))
 										{
 											// The expiry section appears only in the WithExpired
@@ -117,10 +115,10 @@ namespace torvaBex
 												// This loop only checks whether any expiring row
 												// exists, so the heading is printed only when at
 												// least one group will follow.
-												for (int i = dt.Rows.Count - 1; i >= 0; i += -1)
+												for (int i = dt.Rows.Count - 1; i >= 0; i--)
 												{
 													var r = dt.Rows[i];
-													if (!Operators.ConditionalCompareObjectNotEqual(r["cstpointType"], -1, false))
+													if (Operators.ConditionalCompareObjectEqual(r["cstpointType"], mdConst.enumCustPointTransType.Expired, false))
 													{
 														// A type -1 row counts as expiring when its create
 														// date falls from today through today plus 30 days,
@@ -137,10 +135,10 @@ namespace torvaBex
 												{
 													DrawLine(ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, false);
 													s = "Points will expire within 30 days";
-													sz = e.Graphics.MeasureString(s, fontS);
+													size = e.Graphics.MeasureString(s, fontS);
 													szFont = "fontS";
 													DrawOut(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true);
-													nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+													nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 													if (DoPage(ref nPos, ref _bDraw, ref e))
 													{
 														return;
@@ -154,10 +152,10 @@ namespace torvaBex
 													// the same date are added into one group. A group is
 													// printed when the date changes, and the last one
 													// after the loop.
-													for (int i = dt.Rows.Count - 1; i >= 0; i += -1)
+													for (int i = dt.Rows.Count - 1; i >= 0; i--)
 													{
 														var r = dt.Rows[i];
-														if (!Operators.ConditionalCompareObjectNotEqual(r["cstpointType"], -1, false))
+														if (Operators.ConditionalCompareObjectEqual(r["cstpointType"], mdConst.enumCustPointTransType.Expired, false))
 														{
 															if (System.DateTime.Compare(Conversions.ToDate(r["cstpointCreateDate"]).Date, Conversions.ToDate(r["dateNow"]).Date.AddDays(30d)) <= 0 && System.DateTime.Compare(Conversions.ToDate(r["cstpointCreateDate"]).Date, Conversions.ToDate(r["dateNow"]).Date) >= 0)
 															{
@@ -169,7 +167,7 @@ namespace torvaBex
 																	if (System.DateTime.Compare(dtPointExpiredDate, new System.DateTime(2000, 1, 1)) != 0)
 																	{
 																		s = "Point expiring on " + dtPointExpiredDate.ToString("dd/MM/yyyy");
-																		sz = e.Graphics.MeasureString(s, fontS);
+																		size = e.Graphics.MeasureString(s, fontS);
 																		szFont = "fontS c1";
 																		if (DrawOut(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
 																		{
@@ -178,13 +176,13 @@ namespace torvaBex
 																		// Convert.ToInt32 rounds the decimal total to a
 																		// whole number before it is printed.
 																		s = System.Convert.ToInt32(dPTotalExpired).ToString();
-																		sz = e.Graphics.MeasureString(s, fontS);
+																		size = e.Graphics.MeasureString(s, fontS);
 																		szFont = "fontS c3";
 																		if (DrawRight(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
 																		{
 																			return;
 																		}
-																		nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+																		nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 																		if (DoPage(ref nPos, ref _bDraw, ref e))
 																		{
 																			return;
@@ -204,20 +202,20 @@ namespace torvaBex
 													if (System.DateTime.Compare(dtPointExpiredDate, new System.DateTime(2000, 1, 1)) != 0)
 													{
 														s = "Point expiring on " + dtPointExpiredDate.ToString("dd/MM/yyyy");
-														sz = e.Graphics.MeasureString(s, fontS);
+														size = e.Graphics.MeasureString(s, fontS);
 														szFont = "fontS c1";
 														if (DrawOut(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
 														{
 															return;
 														}
 														s = System.Convert.ToInt32(dPTotalExpired).ToString();
-														sz = e.Graphics.MeasureString(s, fontS);
+														size = e.Graphics.MeasureString(s, fontS);
 														szFont = "fontS c3";
 														if (DrawRight(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
 														{
 															return;
 														}
-														nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+														nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 														if (DoPage(ref nPos, ref _bDraw, ref e))
 														{
 															return;
@@ -236,14 +234,14 @@ namespace torvaBex
 												if (System.DateTime.Compare(Conversions.ToDate(r["cstpointCreateDate"]).Date, Conversions.ToDate(r["dateNow"]).Date) < 0)
 												{
 													s = Conversions.ToDate(r["cstpointCreateDate"]).ToString("dd/MM/yyyy");
-													sz = e.Graphics.MeasureString(s, fontS);
+													size = e.Graphics.MeasureString(s, fontS);
 													szFont = "fontS c1";
 													if (DrawOut(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
 													{
 														return;
 													}
 													s = mdConst.mdGetCstPointTransType((mdConst.enumCustPointTransType)Conversions.ToInteger(r["cstpointType"]));
-													sz = e.Graphics.MeasureString(s, fontS);
+													size = e.Graphics.MeasureString(s, fontS);
 													szFont = "fontS c2";
 													// The middle column sits between the date column and
 													// the point column. Its bounds come from nPDate and
@@ -253,13 +251,13 @@ namespace torvaBex
 														return;
 													}
 													s = Conversions.ToInteger(r["cstpointPoint"]).ToString();
-													sz = e.Graphics.MeasureString(s, fontS);
+													size = e.Graphics.MeasureString(s, fontS);
 													szFont = "fontS c3";
 													if (DrawRight(s, ref fontS, e.MarginBounds.Left, ref nPos, e.MarginBounds.Right, e.Graphics, e, ref szFont, true))
 													{
 														return;
 													}
-													nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + sz.Height));
+													nPos = System.Convert.ToInt32(Math.Round(nPos + 2 + size.Height));
 													if (DoPage(ref nPos, ref _bDraw, ref e))
 													{
 														return;
