@@ -50,35 +50,35 @@ namespace torvaBex
 				// All configuration is read in one batch. configSet.Tables[n] is addressed by
 				// position, so the order of these SELECT statements must not change: index 0 is
 				// comid 62, 1 is 48, 2 is 63, and so on, down to 24 for comid 218.
-				string sql = " Select comInt32,ISNull(comFloat,0) as comFloat,comString  from TCommon where comid=" + Conversions.ToString(62) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				string sql = " Select comInt32,ISNull(comFloat,0) as comFloat,comString  from TCommon where comid=62 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
 				// Some statements end without a semicolon. The batch still splits into separate
 				// result sets because each one begins with its own SELECT.
-				sql = sql + " Select comString from TCommon where comid=" + Conversions.ToString(48) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + " ";
-				sql = sql + " Select comString from TCommon where comid=" + Conversions.ToString(63) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + " ";
-				sql = sql + " Select comString from TCommon where comid=" + Conversions.ToString(64) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + " ";
-				sql = sql + " Select comString from TCommon where comid=" + Conversions.ToString(65) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + " ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(21) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comFloat,comString  from TCommon where comid=" + Conversions.ToString(3) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32, comInt64 from TCommon where comid=" + Conversions.ToString(19) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comFloat,comString from TCommon where comid=" + Conversions.ToString(2) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(85) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(100) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(125) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(130) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(135) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(136) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(137) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(148) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(53) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(155) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(158) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comInt32  from TSyncCommon where comid=" + Conversions.ToString(11) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comString from TCommon where comid=48 and bchid=" + Conversions.ToString(mdConst.gnBchid) + " ";
+				sql = sql + " Select comString from TCommon where comid=63 and bchid=" + Conversions.ToString(mdConst.gnBchid) + " ";
+				sql = sql + " Select comString from TCommon where comid=64 and bchid=" + Conversions.ToString(mdConst.gnBchid) + " ";
+				sql = sql + " Select comString from TCommon where comid=65 and bchid=" + Conversions.ToString(mdConst.gnBchid) + " ";
+				sql = sql + " Select comInt32  from TCommon where comid=21 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comFloat,comString  from TCommon where comid=3 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32, comInt64 from TCommon where comid=19 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comFloat,comString from TCommon where comid=2 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=85 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=100 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=125 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=130 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=135 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=136 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=137 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=148 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=53 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=155 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=158 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TSyncCommon where comid=11 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
 				// This result set is not filtered by branch. Its first row, if there is one,
 				// supplies sstAccCode, and the code falls back to "S6" when it returns no rows.
 				sql += " Select * from TSSTAcc WHERE sstaccPercent=6 ; ";
-				sql = sql + " Select comInt32  from TCommon where comid=" + Conversions.ToString(43) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comString  from TCommon where comid=" + Conversions.ToString(203) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
-				sql = sql + " Select comString  from TCommon where comid=" + Conversions.ToString(218) + " and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comInt32  from TCommon where comid=43 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comString  from TCommon where comid=203 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
+				sql = sql + " Select comString  from TCommon where comid=218 and bchid=" + Conversions.ToString(mdConst.gnBchid) + "; ";
 				using (clsSQLConn sqlConn = new clsSQLConn(mdConst.mdGetSQLConnectString(false)))
 				{
 					if (sqlConn.IsConnOK(false))
@@ -185,8 +185,8 @@ namespace torvaBex
 					Interaction.MsgBox("Paper size error!", MsgBoxStyle.Exclamation, null);
 					return;
 				}
-				Font fontCompName = new Font(_szFontRptName, (float)_nCompNameFontSize);
-				Font fontCompAddr = new Font(_szFontRptName, (float)_nCompAddrFontSize);
+				Font fontCompName = new Font(_szFontRptName, _nCompNameFontSize);
+				Font fontCompAddr = new Font(_szFontRptName, _nCompAddrFontSize);
 				Font fontTiny;
 				Font fontSmall;
 				Font fontMedium;
@@ -344,7 +344,7 @@ namespace torvaBex
 					{
 						return;
 					}
-					DataRow rptOther = _dsPnt.Tables["RptOther"].AsEnumerable().ElementAtOrDefault(0);
+					DataRow rptOther = _dsPnt.Tables["RptOther"].Rows[0];
 					// A positive void user id prints the audit-report layout instead of the
 					// RECEIPT or TAX INVOICE title. That layout covers the void details and the
 					// signature lines.
@@ -530,13 +530,13 @@ namespace torvaBex
 						// skipped and no address is printed. Otherwise the parts are joined with
 						// ", ", and a new line starts when the text would pass the right margin or
 						// 100 characters. The last line ends with ".".
-						if (trnTable.Rows[0]["compcstAddr" + Conversions.ToString(1)] == DBNull.Value)
+						if (trnTable.Rows[0]["compcstAddr1"] == DBNull.Value)
 						{
 							addrLine = "";
 						}
 						else
 						{
-							addrLine = Conversions.ToString(trnTable.Rows[0]["compcstAddr" + Conversions.ToString(1)]);
+							addrLine = Conversions.ToString(trnTable.Rows[0]["compcstAddr1"]);
 							for (i = 2; i <= 7; i++)
 							{
 								addrPart = Conversions.ToString(trnTable.Rows[0]["compcstAddr" + Conversions.ToString(i)]);
